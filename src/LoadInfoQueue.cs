@@ -60,8 +60,8 @@ namespace ZalvaNo
 			
 			mQueue.Clear();
 			
-			// Walking backwards re-enqueues the kept requests in reverse of their original order.
-			for (int i = leftInfos.Count - 1; i >= 0; i--) {
+			// The kept requests are re-enqueued in their original order.
+			for (int i = 0; i < leftInfos.Count; i++) {
 				mQueue.Enqueue(leftInfos[i]);
 			}
 			
