@@ -3,9 +3,9 @@ using System.Linq;
 
 namespace UnityEngine
 {
+	/* done at once in the stand-in */
 	public class AsyncOperation
 	{
-		public bool isDone { get { return true; } }
 	}
 
 	public class AssetBundleCreateRequest : AsyncOperation

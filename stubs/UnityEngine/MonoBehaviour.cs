@@ -18,8 +18,8 @@ namespace UnityEngine
 		/* stand-in only: the host's player loop calls it once a frame */
 		public static void RunFrame() {
 			foreach (IEnumerator routine in the_routines.ToArray()) {
-				object wait = routine.Current;
-				if ((wait is WWW && !((WWW)wait).isDone) || (wait is AsyncOperation && !((AsyncOperation)wait).isDone)) {
+				// a yielded WWW holds its routine until done; the stand-in's AsyncOperations finish at once
+				if (routine.Current is WWW && !((WWW)routine.Current).isDone) {
 					continue;
 				}
 				if (!Step(routine)) {
