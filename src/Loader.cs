@@ -98,7 +98,15 @@ namespace ZalvaNo
 			// On WebGL any url that does not start with "http" is read straight from the local
 			// file system.
 			if (mIsWebGL && url.IndexOf ("http", System.StringComparison.Ordinal) != 0) {
-				byte[] rawBytes = File.ReadAllBytes (url);
+				byte[] rawBytes = null;
+				try {
+					rawBytes = File.ReadAllBytes (url);
+				} catch (System.Exception e) {
+					// a missing or unreadable file fails like a download
+					Debug.LogErrorFormat("!!! read error {0} url: {1}", e.Message, url);
+					InvokeCallback(info.Callback, null, info.Param);
+					yield break;
+				}
 				SetupPrimitiveData (info, rawBytes, ref result, ref theBytes);
 				needWWW = false;
 			}
@@ -201,6 +209,9 @@ namespace ZalvaNo
 				if (!info.NeedDecode) {
 					AssetBundle bundle = www.assetBundle;
 					result = (bundle != null) ? bundle.mainAsset : null;
+					if (bundle != null) {
+						bundle.Unload(false);
+					}
 				}
 			}
 		}
@@ -227,6 +238,9 @@ namespace ZalvaNo
 				if (!info.NeedDecode) {
 					AssetBundle bundle = AssetBundle.LoadFromMemory(bytes);
 					result = (bundle != null) ? bundle.mainAsset : null;
+					if (bundle != null) {
+						bundle.Unload(false);
+					}
 				}
 			}
 		}
@@ -269,7 +283,7 @@ namespace ZalvaNo
 			ManageInfo theManageInfo;
 			// Hits are looked up after any rewrite to a local cached path, which matches how
 			// ProcessManagerTag keys saved files.
-			if (mManageDict.TryGetValue(info.Url, out theManageInfo)) {
+			if (mManageDict.TryGetValue(info.Url, out theManageInfo) && theManageInfo.type == info.Type) {
 				return theManageInfo.data;
 			}
 			
@@ -389,10 +403,11 @@ namespace ZalvaNo
 				string url = info.Url;
 				ManageInfo theManageInfo;
 				// A request that was queued before an identical url finished is served from the
-				// cache. It gets no callback when the cached entry has a different type.
+				// cache, with the requests merged with it. It gets no callback when the cached
+				// entry has a different type.
 				if (mManageDict.TryGetValue(url, out theManageInfo)) {
 					if (theManageInfo.type == info.Type) {
-						InvokeCallback(info.Callback, theManageInfo.data, info.Param);
+						InvokeAll(theQueue, info, theManageInfo.data);
 					}
 					continue;
 				}
@@ -401,7 +416,15 @@ namespace ZalvaNo
 				object result = null;
 				byte[] theBytes = null;//maybe save when IsSaveFile or NeedDecode is true
 				if (mIsWebGL && url.IndexOf ("http", System.StringComparison.Ordinal) != 0) {
-					byte[] rawBytes = File.ReadAllBytes (url);
+					byte[] rawBytes = null;
+					try {
+						rawBytes = File.ReadAllBytes (url);
+					} catch (System.Exception e) {
+						// a missing or unreadable file fails like a download, so the queue goes on
+						Debug.LogErrorFormat("!!! read error {0} url: {1}", e.Message, url);
+						InvokeAll(theQueue, info, null);
+						continue;
+					}
 					SetupPrimitiveData (info, rawBytes, ref result, ref theBytes);
 					needWWW = false;
 				}
@@ -423,11 +446,17 @@ namespace ZalvaNo
 					
 					theQueue.CurrentWWWUrl = null;
 					// Clear() on this queue set IsCancelled while this request was in flight. The
-					// result is dropped unless the request asked to be called back anyway.
+					// result is dropped unless the request asked to be called back anyway, or a
+					// request merged with it is still waiting: the first of those takes its place.
+					List<LoadInfo> restInfos = null;
 					if (theQueue.IsCancelled && !info.ClearStillCallback) {
-						www.Dispose();
-						www = null;
-						continue;
+						if (!theQueue.RestLoadInfo.TryGetValue(url, out restInfos) || restInfos.Count == 0) {
+							www.Dispose();
+							www = null;
+							continue;
+						}
+						info = restInfos[0];
+						restInfos.RemoveAt(0);
 					}
 					
 					if (!string.IsNullOrEmpty(www.error) || Is3GLoadFail(www)) {

@@ -172,6 +172,18 @@ public class LoaderTests
 		Assert.True(RunUntil(() => mGot.Count == 1));
 		Assert.Equal("kept", Loader.Instance.Load(Info(url, 5, "later")));
 		Assert.Equal(1, Hits(url));
+
+		string other = Serve("/managed-other.txt", "kept too");
+		LoadInfo managed = Info(other, 22, "managed");
+		managed.ManageTag = "tag";
+		Loader.Instance.Load(managed);
+		Loader.Instance.Load(Info(Serve("/managed-ahead.txt", "ahead"), 23, "ahead"));
+		Loader.Instance.Load(Info(other, 23, "queued"));
+		Loader.Instance.Load(Info(other, 23, "merged"));
+		RunFrames(1);
+		Thread.Sleep(300);
+		Assert.True(RunUntil(() => mGot.Count == 5));
+		Assert.Equal("kept too", Got("merged"));
 	}
 
 	[Fact]
@@ -274,6 +286,9 @@ public class LoaderTests
 		Loader.Instance.Load(partner);
 		Loader.Instance.Load(Info(Serve("/clear/0", "c"), 14, "in flight"));
 		RunFrames(1);
+		LoadInfo inFlightKeep = Info(sHost + "/clear/0", 14, "in flight keep");
+		inFlightKeep.ClearStillCallback = true;
+		Loader.Instance.Load(inFlightKeep);
 		LoadInfo partnerKeep = Info(Serve("/clear/partner-keep", "p"), 14, "partner keep");
 		partnerKeep.IsChangeCategory = true;
 		partnerKeep.ClearStillCallback = true;
@@ -289,16 +304,17 @@ public class LoaderTests
 		Loader.Instance.Load(keep2);
 
 		Loader.Instance.ClearQueue(14);
-		Assert.True(RunUntil(() => mGot.Count == 3));
-		Assert.Equal(new object[] { "keep 1", "keep 2" }, mGot.Select(g => g.param).Where(p => !Equals(p, "partner keep")));
+		Assert.True(RunUntil(() => mGot.Count == 4));
+		Assert.Equal(new object[] { "in flight keep", "keep 1", "keep 2" }, mGot.Select(g => g.param).Where(p => !Equals(p, "partner keep")));
+		Assert.Equal("c", Got("in flight keep"));
 
 		Loader.Instance.Load(Info(Serve("/clear/all-0", "c"), 15, "all drop"));
 		LoadInfo allKeep = Info(Serve("/clear/all-1", "c"), 15, "all keep");
 		allKeep.ClearStillCallback = true;
 		Loader.Instance.Load(allKeep);
 		Loader.Instance.ClearAllQueues();
-		Assert.True(RunUntil(() => mGot.Count == 4));
-		Assert.Equal("all keep", mGot[3].param);
+		Assert.True(RunUntil(() => mGot.Count == 5));
+		Assert.Equal("all keep", mGot[4].param);
 	}
 
 	[Fact]
@@ -385,9 +401,10 @@ public class LoaderTests
 		StringWriter printed = new StringWriter();
 		Console.SetOut(printed);
 		try {
+			webgl.Load(Info(root + "/missing.txt", 0, "missing"));
 			webgl.Load(Info(local, 0, "local"));
 			webgl.Load(save);
-			Assert.True(RunUntil(() => mGot.Count == 2));
+			Assert.True(RunUntil(() => mGot.Count == 3));
 		} finally {
 			Console.SetOut(console);
 		}
@@ -396,7 +413,8 @@ public class LoaderTests
 		LoadInfo again = Info(url, 0, "again");
 		webgl.Load(again);
 		Assert.Equal(root + "/webgl/saved.txt", again.Url);
-		Assert.True(RunUntil(() => mGot.Count == 3));
+		Assert.True(RunUntil(() => mGot.Count == 4));
+		Assert.Null(Got("missing"));
 		Assert.Equal("on disk", Got("local"));
 		Assert.Equal("synced", Got("again"));
 		Assert.Equal(1, Hits(url));
