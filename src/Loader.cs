@@ -448,8 +448,8 @@ namespace ZalvaNo
 					// Clear() on this queue set IsCancelled while this request was in flight. The
 					// result is dropped unless the request asked to be called back anyway, or a
 					// request merged with it is still waiting: the first of those takes its place.
-					List<LoadInfo> restInfos = null;
 					if (theQueue.IsCancelled && !info.ClearStillCallback) {
+						List<LoadInfo> restInfos;
 						if (!theQueue.RestLoadInfo.TryGetValue(url, out restInfos) || restInfos.Count == 0) {
 							www.Dispose();
 							www = null;

@@ -181,6 +181,7 @@ public class LoaderTests
 		Loader.Instance.Load(Info(other, 23, "queued"));
 		Loader.Instance.Load(Info(other, 23, "merged"));
 		RunFrames(1);
+		// both downloads end before the next frame, so "queued" is answered from the cache
 		Thread.Sleep(300);
 		Assert.True(RunUntil(() => mGot.Count == 5));
 		Assert.Equal("kept too", Got("merged"));
