@@ -78,10 +78,8 @@ namespace ZalvaNo
 		}
 
 		private void ProcessImmediateWWW(LoadInfo info) {
-			string url = info.Url;
-			
 			ManageInfo theManageInfo;
-			if (mManageDict.TryGetValue(url, out theManageInfo)) {
+			if (mManageDict.TryGetValue(info.Url, out theManageInfo)) {
 				if (theManageInfo.type == info.Type) {
 					InvokeCallback(info.Callback, theManageInfo.data, info.Param);
 				}
@@ -314,27 +312,27 @@ namespace ZalvaNo
 				theQueue.Clear ();
 				ClearRestLoadInfo(theQueue.RestLoadInfo);
 			}
-			int ric = -(category + 1);
-			if (mLoadQueues.TryGetValue(ric, out theQueue)) {
+			int partnerCategory = -(category + 1);
+			if (mLoadQueues.TryGetValue(partnerCategory, out theQueue)) {
 				theQueue.Clear ();
 				ClearRestLoadInfo(theQueue.RestLoadInfo);
 			}
 		}
 
 		private void ClearRestLoadInfo(Dictionary<string, List<LoadInfo>> dicts) {
-			List<LoadInfo> cloneList;
+			List<LoadInfo> removeList;
 			foreach (List<LoadInfo> list in dicts.Values) {
-				cloneList = new List<LoadInfo>();
+				removeList = new List<LoadInfo>();
 				for (int i = 0; i < list.Count; i++) {
 					// Only entries flagged ClearStillCallback are kept. The others are collected
 					// first and then removed, so the list is not changed while it is being
 					// iterated.
 					if (!list[i].ClearStillCallback) {
-						cloneList.Add(list[i]);
+						removeList.Add(list[i]);
 					}
 				}
-				for (int j = 0; j < cloneList.Count; j++) {
-					list.Remove(cloneList[j]);
+				for (int j = 0; j < removeList.Count; j++) {
+					list.Remove(removeList[j]);
 				}
 			}
 		}
